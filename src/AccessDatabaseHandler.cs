@@ -96,7 +96,7 @@ namespace DatabaseScriptGenerator
 		{
 			// create dummy dbconnection
 			DatabaseConnection dao=new DatabaseConnection();
-			dao.Connect("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _strDatabase2 + ";");	
+			dao.Connect("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + dbName + ";");	
 
 			return dao;
 		}
@@ -674,6 +674,7 @@ namespace DatabaseScriptGenerator
 			while(!recordSet.EOF)
 			{				
 				// write a new update row
+				AppendToSummaryFile("\t\t\t\t<row>");
 				AppendToSummaryFile("\t\t\t\t\t<primaryfields>");				
 				for(long primaryField=vstrPrimaryFields.GetLowerBound(0);primaryField<=vstrPrimaryFields.GetUpperBound(0);primaryField++)
 				{					
@@ -700,6 +701,7 @@ namespace DatabaseScriptGenerator
 					AppendToSummaryFile("\t\t\t\t\t\t<field" + " name=\"" + vstrNonPrimaryFields[nonPrimaryField] + "\"" + " typeold=\"" + fieldData01.Value.GetType().ToString() + "\"" + " typenew=\"" + fieldData02.Value.GetType().ToString() + "\"" + " valueold=\"" + GetFieldValueXML(fieldData01) + "\"" + " valuenew=\"" + GetFieldValueXML(fieldData02) + "\"" + "/>");
 				}
 				AppendToSummaryFile("\t\t\t\t\t</updatedfields>");
+				AppendToSummaryFile("\t\t\t\t</row>");
 				
 				// proceed to the next record
 				recordSet.MoveNext();			

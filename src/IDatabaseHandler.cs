@@ -1,0 +1,10 @@
+namespace DatabaseScriptGenerator
+{
+	public interface IDatabaseHandler
+	{
+		void Initialize();
+		void OpenDatabases();
+		void DisplayDatabaseChanges();
+		void ScriptDatabaseChanges();
+	}
+}
