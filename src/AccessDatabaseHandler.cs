@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
+using System.Globalization;
 using System.Threading;
 using DAO;
 
@@ -79,17 +80,22 @@ namespace DatabaseScriptGenerator
 			_statusThread = new Thread(new ThreadStart(_statusDisplayHandler.ShowStatusDialog));
 			_statusThread.Start();
 			// The range is 0 to the last index, e.g. 5 selected tables give 0..4. ScriptDatabase
-			// advances it by one per scripted table.
+			// advances it by one per table, scripted or skipped.
 			_statusDisplayHandler.InitializeProgressBar(0,selectedTables.GetUpperBound(0));			
 
-			// start scripting tables
-			ScriptDatabase(selectedTables);
+			try
+			{
+				// start scripting tables
+				ScriptDatabase(selectedTables);
+			}
+			finally
+			{
+				// close progress bar
+				_statusDisplayHandler.HideStatusDialog();
 
-			// close progress bar
-			_statusDisplayHandler.HideStatusDialog();
-
-			// delete linked tables
-			DeleteLinkedTables(selectedTables);
+				// delete linked tables
+				DeleteLinkedTables(selectedTables);
+			}
 		}
 
 		private DatabaseConnection GetDatabaseConnection(string dbName)
@@ -218,6 +224,7 @@ namespace DatabaseScriptGenerator
 				// update the task stating that a table is being scripted
 				_statusDisplayHandler.UpdateTask("Analyzing: [" + strTableToBeScripted + "]");
 
+				bool bTableElementOpened=false;
 				try {
 					// get the tabledef for the table to be scripted
 					DAO.TableDef tableToBeScripted=database.TableDefs[strTableToBeScripted];
@@ -236,12 +243,14 @@ namespace DatabaseScriptGenerator
 								strTablesWithNoPrimaryKeys+="[" + strTableToBeScripted + "], ";
 								// Tables with no key from the database or the XML are skipped and
 								// collected for the report and the optional PrimaryKeys.xml.
+								_statusDisplayHandler.ProgressBarIncrement(1);
 								continue;								
 							}
 						}
 						else
 						{
 							strTablesWithNoPrimaryKeys+="[" + strTableToBeScripted + "], ";
+							_statusDisplayHandler.ProgressBarIncrement(1);
 							continue;
 						}						
 					}
@@ -249,6 +258,7 @@ namespace DatabaseScriptGenerator
 					// script the insert statements that need to be applied
 					// to bring the database up to date
 					AppendToSummaryFile("\t\t<table name=\"" + strTableToBeScripted + "\">");
+					bTableElementOpened=true;
 
 					if(_bConsiderInsertedRows)
 						ScriptInserts(database,strTableToBeScripted,vstrPrimaryFields);
@@ -267,7 +277,10 @@ namespace DatabaseScriptGenerator
 				}				
 				catch(System.Exception ex)
 				{
-					// One failing table is recorded and the loop continues with the next one.
+					// One failing table is recorded and the loop continues with the next one; its
+					// table element, if opened, is closed.
+					if(bTableElementOpened)
+						AppendToSummaryFile("\t\t</table>");
 					strExceptions+="\n\nTable: [" + strTableToBeScripted + "]\n\tError: "+ex.Message;
 				}				
 
@@ -749,14 +762,16 @@ namespace DatabaseScriptGenerator
 		private string GetFieldValue(DAO.Field field)
 		{			
 			// DBNull becomes the literal null. Text, char and memo values are quoted with inner
-			// quotes doubled, e.g. O'Brien becomes 'O''Brien'; other types use ToString as they
-			// are.
+			// quotes doubled, e.g. O'Brien becomes 'O''Brien'; dates are delimited with #, e.g.
+			// #2024-01-31 13:45:00#; other types are written in the invariant culture, e.g. 1.5
 			if(Object.Equals(System.DBNull.Value,field.Value))
 				return "null";
 			else if((short)DAO.DataTypeEnum.dbChar==field.Type || (short)DAO.DataTypeEnum.dbMemo==field.Type || (short)DAO.DataTypeEnum.dbText==field.Type)
 				return "'" + field.Value.ToString().Replace("'","''") + "'";
+			else if((short)DAO.DataTypeEnum.dbDate==field.Type)
+				return "#" + ((DateTime)field.Value).ToString("yyyy-MM-dd HH:mm:ss",CultureInfo.InvariantCulture) + "#";
 			else
-				return field.Value.ToString();
+				return Convert.ToString(field.Value,CultureInfo.InvariantCulture);
 		}
 
 		private string GetFieldValueXML(DAO.Field field)

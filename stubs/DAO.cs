@@ -10,8 +10,8 @@ using Mono.Data.Sqlite;
 
 namespace DAO
 {
-	// a field's Type is 0 for any column that is not text
-	public enum DataTypeEnum { dbText=1, dbMemo, dbChar }
+	// a field's Type is 0 for any column that is neither text nor a date
+	public enum DataTypeEnum { dbText=1, dbMemo, dbChar, dbDate }
 	public enum RecordsetTypeEnum { dbOpenSnapshot, dbOpenForwardOnly }
 	public enum RecordsetOptionEnum { dbFailOnError, dbForwardOnly }
 	public enum LockTypeEnum { dbOptimistic }
@@ -338,12 +338,15 @@ namespace DAO
 			_value=value;
 		}
 
-		// a text column by SQLite's rule for text affinity, or a memo; 0 for any other
+		// a text column by SQLite's rule for text affinity, or a memo; a date, the declared
+		// types whose values Mono.Data.Sqlite gives as DateTime; 0 for any other
 		internal static short TypeOf(string strDeclaredType)
 		{
 			string strType=(null==strDeclaredType?"":strDeclaredType.ToUpper());
 			if(strType.IndexOf("CHAR")>=0 || strType.IndexOf("CLOB")>=0 || strType.IndexOf("TEXT")>=0 || strType.IndexOf("MEMO")>=0)
 				return (short)DataTypeEnum.dbText;
+			if("DATE"==strType || "DATETIME"==strType || "TIME"==strType || "TIMESTAMP"==strType)
+				return (short)DataTypeEnum.dbDate;
 			return 0;
 		}
 
