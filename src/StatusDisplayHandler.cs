@@ -16,6 +16,7 @@ namespace DatabaseScriptGenerator
 
 		private frmStatus _frmStatus=new frmStatus();
 		private ManualResetEvent _eventShown=new ManualResetEvent(false);
+		private ManualResetEvent _eventClosed=new ManualResetEvent(false);
 
 		public void ShowStatusDialog()
 		{
@@ -23,6 +24,9 @@ namespace DatabaseScriptGenerator
 			Thread.CurrentThread.IsBackground=true;
 			_frmStatus.Load+=new EventHandler(OnStatusLoad);
 			_frmStatus.ShowDialog();
+			// free the window on the thread that made its handle
+			_frmStatus.Dispose();
+			_eventClosed.Set();
 		}
 
 		private void OnStatusLoad(object sender, EventArgs e)
@@ -60,6 +64,8 @@ namespace DatabaseScriptGenerator
 		public void HideStatusDialog()
 		{
 			InvokeStatus(new MethodInvoker(_frmStatus.Close));
+			// return once the window is gone, so that it ends before the caller shows another
+			_eventClosed.WaitOne();
 		}
 	}
 }
