@@ -523,7 +523,7 @@ namespace DatabaseScriptGenerator
 			_statusDisplayHandler.AppendCurrentStepStatus("[" + strSourceTable +"] : Analyzing updates");
 
 			// read the fields of the table
-			DAO.Fields fieldsCollectionTableToBeScripted=((DAO._TableDef)database01.TableDefs[strSourceTable]).Fields;
+			DAO.Fields fieldsCollectionTableToBeScripted=database01.TableDefs[strSourceTable].Fields;
 
 			// if all the fields were primary keys, then there are no non-primary keys
 			// there will be no updated records for the table
@@ -797,7 +797,7 @@ namespace DatabaseScriptGenerator
 			// if the table has only one field, then that field is the primary key of the table
 			if(1==tableToBeScripted.Fields.Count)
 			{
-				return new string[]{((DAO._Field)tableToBeScripted.Fields[0]).Name};
+				return new string[]{tableToBeScripted.Fields[0].Name};
 			}
 
 			// iterate thru all the indices of the table to get its primary keys
@@ -813,7 +813,7 @@ namespace DatabaseScriptGenerator
 
 				for(long nIndex=0;nIndex<primaryKeyFields.Count;nIndex++)
 				{
-					vstrPrimaryKeyFieldNames[nIndex]=((DAO._Field)((DAO.Field)primaryKeyFields[nIndex])).Name;
+					vstrPrimaryKeyFieldNames[nIndex]=((DAO.Field)primaryKeyFields[nIndex]).Name;
 				}
 
 				return vstrPrimaryKeyFieldNames;

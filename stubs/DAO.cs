@@ -21,16 +21,6 @@ namespace DAO
 		Database OpenDatabase(string Name, object Options, object ReadOnly, object Connect);
 	}
 
-	public interface _TableDef
-	{
-		Fields Fields { get; }
-	}
-
-	public interface _Field
-	{
-		string Name { get; }
-	}
-
 	public class DBEngineClass : DBEngine
 	{
 		public Database OpenDatabase(string Name, object Options, object ReadOnly, object Connect)
@@ -231,7 +221,7 @@ namespace DAO
 		}
 	}
 
-	public class TableDef : _TableDef
+	public class TableDef
 	{
 		private string _strName;
 		private Fields _fields;
@@ -325,7 +315,7 @@ namespace DAO
 	{
 	}
 
-	public class Field : _Field
+	public class Field
 	{
 		private string _strName;
 		private short _nType;
