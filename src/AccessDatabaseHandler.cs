@@ -101,10 +101,10 @@ namespace DatabaseScriptGenerator
 		private DatabaseConnection GetDatabaseConnection(string dbName)
 		{
 			// create dummy dbconnection
-			DatabaseConnection dao=new DatabaseConnection();
-			dao.Connect("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + dbName + ";");	
+			DatabaseConnection connection=new DatabaseConnection();
+			connection.Connect("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + dbName + ";");	
 
-			return dao;
+			return connection;
 		}
 
 		private void LinkTables(string[] strTablesToBeLinked)
@@ -565,19 +565,19 @@ namespace DatabaseScriptGenerator
 			// generate the scripts for the updates 10 fields at a time
 			for(int ndx=0;ndx<vstrNonPrimaryFields.Length;ndx+=10)
 			{
-				// generate the table to be scripted for 10 fields
+				// the next 10 fields, or the fewer that are left
 				int arrayLength=10;
 				if((vstrNonPrimaryFields.Length-ndx)<10)
 					arrayLength=(vstrNonPrimaryFields.Length-ndx);
 
-				string[] tablesToBeScripted=new string[arrayLength];
+				string[] fieldsToBeScripted=new string[arrayLength];
 				for(int ndxContents=0;ndxContents<arrayLength;ndxContents++)
 				{
-					tablesToBeScripted[ndxContents]=vstrNonPrimaryFields[ndx+ndxContents];
+					fieldsToBeScripted[ndxContents]=vstrNonPrimaryFields[ndx+ndxContents];
 				}
 				
-				// generate the scripts for the current table
-				ScriptUpdates(database01,strSourceTable,vstrPrimaryFields,tablesToBeScripted);
+				// generate the scripts for these fields
+				ScriptUpdates(database01,strSourceTable,vstrPrimaryFields,fieldsToBeScripted);
 			}
 		}
 
