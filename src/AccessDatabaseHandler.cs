@@ -379,8 +379,7 @@ namespace DatabaseScriptGenerator
 			while(!recordSet.EOF)
 			{				
 				// write a new insert LINE
-				string strInsertLine="";
-				strInsertLine = strInsert + GetFieldValue(recordSet.Fields[0]);
+				string strInsertLine = strInsert + GetFieldValue(recordSet.Fields[0]);
 				for(long fieldIndex=1;fieldIndex<recordSet.Fields.Count;fieldIndex++)
 				{
 					strInsertLine+= ", " + GetFieldValue(recordSet.Fields[fieldIndex]);
@@ -471,10 +470,9 @@ namespace DatabaseScriptGenerator
 			while(!recordSet.EOF)
 			{				
 				// write a new delete LINE
-				string strDeleteLine="";
 				// Only the key fields identify the row; every delete line has the form delete from
 				// [T] where ([A]=1 and [B]='x');
-				strDeleteLine = strDelete + "[" + vstrPrimaryFields[0] + "]=" + GetFieldValue(recordSet.Fields[vstrPrimaryFields[0]]);
+				string strDeleteLine = strDelete + "[" + vstrPrimaryFields[0] + "]=" + GetFieldValue(recordSet.Fields[vstrPrimaryFields[0]]);
 				for(long primaryField=vstrPrimaryFields.GetLowerBound(0)+1;primaryField<=vstrPrimaryFields.GetUpperBound(0);primaryField++)
 				{
 					strDeleteLine+= " and [" + vstrPrimaryFields[primaryField] + "]=" + GetFieldValue(recordSet.Fields[vstrPrimaryFields[primaryField]]);
@@ -639,8 +637,6 @@ namespace DatabaseScriptGenerator
 			while(!recordSet.EOF)
 			{				
 				// write a new update LINE
-				string strUpdateLine="";
-				
 				string strUpdateSet="";
 				for(long nonPrimaryField=vstrNonPrimaryFields.GetLowerBound(0);nonPrimaryField<=vstrNonPrimaryFields.GetUpperBound(0);nonPrimaryField++)
 				{
@@ -662,7 +658,7 @@ namespace DatabaseScriptGenerator
 
 				// The key values are equal in tbl1 and tbl2 because of the join condition, so
 				// either side identifies the row.
-				strUpdateLine+= strUpdate + strUpdateSet + " where ([" + vstrPrimaryFields[0] + "]=" + GetFieldValue(recordSet.Fields["tbl2." + vstrPrimaryFields[0]]);
+				string strUpdateLine = strUpdate + strUpdateSet + " where ([" + vstrPrimaryFields[0] + "]=" + GetFieldValue(recordSet.Fields["tbl2." + vstrPrimaryFields[0]]);
 				for(long primaryField=vstrPrimaryFields.GetLowerBound(0) + 1;primaryField<=vstrPrimaryFields.GetUpperBound(0);primaryField++)
 				{
 					strUpdateLine+= " and [" + vstrPrimaryFields[primaryField] + "]=" + GetFieldValue(recordSet.Fields["tbl2." + vstrPrimaryFields[primaryField]]);
@@ -726,8 +722,7 @@ namespace DatabaseScriptGenerator
 
 		private void GeneratePrimaryKeysXML(DAO.Database database01, string strTablesWithoutPrimaryKeys)
 		{
-			StreamWriter swrtMain;
-			swrtMain = File.CreateText(_kstrPrimaryKeysFileName);
+			StreamWriter swrtMain=File.CreateText(_kstrPrimaryKeysFileName);
 
 			swrtMain.WriteLine("<root>");
 			swrtMain.WriteLine("\t<tables>");
