@@ -164,7 +164,7 @@ namespace DatabaseScriptGenerator
 				}
 				catch(System.Exception ex)
 				{
-					strExceptions+="\n\nTable: [zlink_" + strLinkedTables[nIndex] + "]\n\tError: "+ex.Message;
+					strExceptions+="\n\nTable: [" + _kstrTableLinkPrefix + strLinkedTables[nIndex] + "]\n\tError: "+ex.Message;
 					continue;
 				}
 			}
